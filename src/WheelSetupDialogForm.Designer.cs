@@ -1,0 +1,87 @@
+namespace ASCOM.RenlaBex
+{
+    partial class WheelSetupDialogForm
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.labelCameraID = new System.Windows.Forms.Label();
+            this.textBoxCameraID = new System.Windows.Forms.TextBox();
+            this.buttonOK = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // labelCameraID
+            // 
+            this.labelCameraID.AutoSize = true;
+            this.labelCameraID.Location = new System.Drawing.Point(12, 15);
+            this.labelCameraID.Name = "labelCameraID";
+            this.labelCameraID.Size = new System.Drawing.Size(57, 13);
+            this.labelCameraID.TabIndex = 0;
+            this.labelCameraID.Text = "Camera ID";
+            // 
+            // textBoxCameraID
+            // 
+            this.textBoxCameraID.Location = new System.Drawing.Point(80, 12);
+            this.textBoxCameraID.Name = "textBoxCameraID";
+            this.textBoxCameraID.Size = new System.Drawing.Size(120, 20);
+            this.textBoxCameraID.TabIndex = 1;
+            // 
+            // buttonOK
+            // 
+            this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.buttonOK.Location = new System.Drawing.Point(125, 45);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 2;
+            this.buttonOK.Text = "OK";
+            this.buttonOK.UseVisualStyleBackColor = true;
+            // 
+            // WheelSetupDialogForm
+            // 
+            this.AcceptButton = this.buttonOK;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(212, 80);
+            this.Controls.Add(this.buttonOK);
+            this.Controls.Add(this.textBoxCameraID);
+            this.Controls.Add(this.labelCameraID);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "WheelSetupDialogForm";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.Label labelCameraID;
+        public System.Windows.Forms.TextBox textBoxCameraID;
+        private System.Windows.Forms.Button buttonOK;
+    }
+}
