@@ -24,6 +24,7 @@ namespace ASCOM.RenlaBex
         private string[] FilterNames;
         private const string csCameraId = "camera id";
         private uint CameraId = (uint)0;
+        private uint ConnectedCameraId = (uint)0;
         private bool CameraConnected = false;
         private Int16 FilterPosition = (Int16)0;
         private UInt32 FilterCount = 0;
@@ -132,9 +133,9 @@ namespace ASCOM.RenlaBex
             {
                 if (CameraHandle != 0xffffffff)
                 {
-                	// The camera is disconnected by id, not by handle; the handle is reset to the
-                	// 0xffffffff sentinel meaning "no camera".
-                	CameraHandler.DisconnectCamera(CameraId, false, true);
+                	// The camera is disconnected by the id it was connected with, not by handle; the
+                	// handle is reset to the 0xffffffff sentinel meaning "no camera".
+                	CameraHandler.DisconnectCamera(ConnectedCameraId, false, true);
                     CameraHandle = 0xffffffff;
                 }
                 CameraConnected = false;
@@ -149,7 +150,7 @@ namespace ASCOM.RenlaBex
         {
             if (CameraHandle != 0xffffffff)
             {
-                CameraHandler.DisconnectCamera(CameraId,false, true);
+                CameraHandler.DisconnectCamera(ConnectedCameraId,false, true);
                 CameraHandle = 0xffffffff;
             }
             // Id 0 means "not configured": the first available camera is picked and its id kept in
@@ -162,6 +163,7 @@ namespace ASCOM.RenlaBex
            
             if (CameraHandler.ConnectCamera(CameraId,false,true))
             {
+                ConnectedCameraId = CameraId;
                 CameraHandle = CameraHandler.GetCameraHandle(CameraId);
                 Driver = CameraHandler.GetCameraDriver(CameraId);
             }
@@ -246,20 +248,20 @@ namespace ASCOM.RenlaBex
                 return FilterPosition;
             }
 
-            // Values outside 0..FilterCount-1 are ignored silently with no exception, so Position
-            // keeps its old value.
+            // Values outside 0..FilterCount-1 throw InvalidValueException, so Position keeps its
+            // old value.
             set
             {
                 if (!this.CameraConnected )throw new System.Exception("Camera not connect."); 
                 if (value < 0)
-                    return;
+                    throw new InvalidValueException("Position out of range.");
                 if (value >= FilterCount)
-                    return;
+                    throw new InvalidValueException("Position out of range.");
 
                 FilterPosition = value;
                 // The position is recorded with the camera handler before the hardware move, under
                 // the shared lock so it does not overlap other driver calls on the camera.
-                CameraHandler.SetFilterWheel(CameraId, FilterPosition);
+                CameraHandler.SetFilterWheel(ConnectedCameraId, FilterPosition);
 
 
                if (CameraConnected )
@@ -373,6 +375,7 @@ namespace ASCOM.RenlaBex
 
         public void Dispose()
         {
+            SetCameraConnect(false);
         }
 
         public string Description

@@ -51,10 +51,14 @@ namespace ASCOM.RenlaBex.Tests
             Wheel.Connected = false;
             Assert.False(Wheel.Connected);
             Assert.Equal(0xffffffff, CameraHandler.GetCameraHandle(1001));
+
+            Wheel.Connected = true;
+            Wheel.Dispose();
+            Assert.Equal(0xffffffff, CameraHandler.GetCameraHandle(1001));
         }
 
         [Fact]
-        public void PositionMovesInRangeAndIgnoresOutOfRange()
+        public void PositionMovesInRangeAndRejectsOutOfRange()
         {
             var Wheel = new ETHG1FilterWheel();
             Assert.ThrowsAny<Exception>(() => Wheel.Position = 1);
@@ -65,8 +69,8 @@ namespace ASCOM.RenlaBex.Tests
             Wheel.Position = 2;
             Assert.Equal(2, Wheel.Position);
             Assert.Equal(2, Entry.FilterPosition);
-            Wheel.Position = 3;
-            Wheel.Position = -1;
+            Assert.Throws<InvalidValueException>(() => Wheel.Position = 3);
+            Assert.Throws<InvalidValueException>(() => Wheel.Position = -1);
             Assert.Equal(2, Wheel.Position);
             Assert.Equal(2, Entry.FilterPosition);
             Wheel.Connected = false;

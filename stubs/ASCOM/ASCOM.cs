@@ -13,6 +13,13 @@ namespace ASCOM
         }
     }
 
+    public class InvalidValueException : DriverException
+    {
+        public InvalidValueException(string message) : base(message)
+        {
+        }
+    }
+
     public class MethodNotImplementedException : DriverException
     {
         public MethodNotImplementedException(string method) : base(method + " is not implemented.")
