@@ -23,10 +23,10 @@ namespace ASCOM.RenlaBex
         private int[] FilterOffsets;
         private string[] FilterNames;
         private const string csCameraId = "camera id";
-        private uint CameraId = (uint)0;
-        private uint ConnectedCameraId = (uint)0;
+        private uint CameraId = 0;
+        private uint ConnectedCameraId = 0;
         private bool CameraConnected = false;
-        private Int16 FilterPosition = (Int16)0;
+        private Int16 FilterPosition = 0;
         private UInt32 FilterCount = 0;
 
         public System.Object CameraDriverLock = new System.Object();
@@ -48,7 +48,7 @@ namespace ASCOM.RenlaBex
             })
             {
                 try { CameraId = uint.Parse(driverProfile.GetValue(s_csWheelDriverID, ETHG1FilterWheel.csCameraId, string.Empty)); }
-                catch { CameraId = (uint)0; }
+                catch { CameraId = 0; }
             }
         }
 
@@ -155,7 +155,7 @@ namespace ASCOM.RenlaBex
             }
             // Id 0 means "not configured": the first available camera is picked and its id kept in
             // CameraId, so SaveSettings will store it.
-            if (CameraId == (uint)0)
+            if (CameraId == 0)
             {
                 CameraId = CameraHandler.GetFirstCamera(false, true);
             }
@@ -219,7 +219,7 @@ namespace ASCOM.RenlaBex
                     // The buffer holds 256 chars and 255 is passed as the limit, leaving room for
                     // the terminator. A failed entry leaves that slot null in Names and 0 in
                     // FocusOffsets.
-                    if (Driver._EnumerateFilters2(CameraHandle, i, Convert.ToInt32(255), NameBuff, out dummy, out ofst) != 0)
+                    if (Driver._EnumerateFilters2(CameraHandle, i, 255, NameBuff, out dummy, out ofst) != 0)
                     {
                         FilterNames[i] = NameBuff.ToString();
                         FilterOffsets[i] = ofst;
@@ -406,7 +406,7 @@ namespace ASCOM.RenlaBex
 
         public short InterfaceVersion
         {
-            get { return (Int16)2; }
+            get { return 2; }
         }
 
         public string Name
