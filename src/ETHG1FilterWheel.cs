@@ -289,9 +289,7 @@ namespace ASCOM.RenlaBex
                 if (FilterOffsets != null)
                     return FilterOffsets;
                 
-                var zeroOffsets = new int[1];
-                zeroOffsets[0] = 0;
-                return zeroOffsets;
+                return new int[] { 0 };
             }
         }
 
@@ -306,9 +304,7 @@ namespace ASCOM.RenlaBex
                 if (FilterNames != null)
                     return FilterNames;
 
-                var noFilters = new string[1];
-                noFilters[0] = "<no filters>";
-                return noFilters;
+                return new string[] { "<no filters>" };
             }
         }
 
@@ -394,12 +390,11 @@ namespace ASCOM.RenlaBex
             {
                 System.Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
-                string S = string.Format
+                return string.Format
                     (
                     System.Globalization.CultureInfo.InvariantCulture, 
                     "{0}.{1}", ver.Major.ToString(), ver.Minor.ToString()
                     );
-                return S;
 
             }
         }
