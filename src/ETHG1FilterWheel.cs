@@ -199,8 +199,6 @@ namespace ASCOM.RenlaBex
 
             UInt32 lfltr=0;
 
-            FilterCount = 0;
-
             // read filters parameter 
             if (Driver._GetIntegerParameter(CameraHandle, Drivers.gipFilters, out lfltr) !=0)
             {

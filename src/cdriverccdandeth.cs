@@ -289,12 +289,12 @@ namespace ASCOM.RenlaBex
 
         public virtual byte _GetBooleanParameter(UInt32 Handle, UInt32 Index, out byte Value)
         {
-            return GetBooleanParameter(Handle, Index, out Value); ;
+            return GetBooleanParameter(Handle, Index, out Value);
         }
 
         public virtual byte _GetIntegerParameter(UInt32 Handle, UInt32 Index, out UInt32 Value)
         {
-            return GetIntegerParameter(Handle, Index, out Value); ;
+            return GetIntegerParameter(Handle, Index, out Value);
         }
 
         public virtual byte _GetStringParameter(UInt32 Handle, UInt32 Index, Int32 String_HIGH, StringBuilder String)
