@@ -187,22 +187,22 @@ namespace ASCOM.RenlaBex
         {
             FilterCount = 0;
             StringBuilder NameBuff = new StringBuilder(256);
-            UInt32 dummy;
-            Int32 ofst;
-            int TmpId;
+            UInt32 color;
+            Int32 offset;
+            int index;
 
-            CameraDriverLock = CameraHandler.FindId(CameraId, out TmpId).CameraDriverLock;
+            CameraDriverLock = CameraHandler.FindId(CameraId, out index).CameraDriverLock;
 
          
 
 
 
-            UInt32 lfltr=0;
+            UInt32 filters=0;
 
             // read filters parameter 
-            if (Driver._GetIntegerParameter(CameraHandle, Drivers.gipFilters, out lfltr) !=0)
+            if (Driver._GetIntegerParameter(CameraHandle, Drivers.gipFilters, out filters) !=0)
             {
-            FilterCount = lfltr;
+            FilterCount = filters;
             } 
 
 
@@ -217,10 +217,10 @@ namespace ASCOM.RenlaBex
                     // The buffer holds 256 chars and 255 is passed as the limit, leaving room for
                     // the terminator. A failed entry leaves that slot null in Names and 0 in
                     // FocusOffsets.
-                    if (Driver._EnumerateFilters2(CameraHandle, i, 255, NameBuff, out dummy, out ofst) != 0)
+                    if (Driver._EnumerateFilters2(CameraHandle, i, 255, NameBuff, out color, out offset) != 0)
                     {
                         FilterNames[i] = NameBuff.ToString();
-                        FilterOffsets[i] = ofst;
+                        FilterOffsets[i] = offset;
                     }
                 }
 
